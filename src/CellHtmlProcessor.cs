@@ -23,6 +23,8 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 	/// </summary>
 	public enum ExcelTableStyle : ushort
 	{
+		/// <summary>Untagged row</summary>
+		None = 0,
 		/// <summary>数据表</summary>
 		Entity = 0,
 		/// <summary>表头</summary>
