@@ -34,20 +34,17 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 			SetWorkbook(template._workbook, _workbook);
 
 			foreach(TemplateWorksheet templateWorksheet in template._worksheets) {
-				// Hides columns on the template worksheet itself, so the hidden state stays in the
-				// shared template after this call.
-				templateWorksheet.HideColumns(data);
 				DocumentRow[] rows = GetDocumentRows(templateWorksheet._rootElement, data.CreateNavigator());
 				int startPage = 1;
 				// 65536 is the row limit of the legacy xls format.
 				if(rows.Length <= 65536)
-					FillWorksheet(templateWorksheet, rows, 0, ref startPage);
+					FillWorksheet(templateWorksheet, data, rows, 0, ref startPage);
 				else {
 					int i = 1;
 					// FillWorksheet returns an empty array, so this loop runs only once and rows
 					// past 65536 are not written.
 					while(rows.Length > 0) {
-						rows = FillWorksheet(templateWorksheet, rows, i, ref startPage);
+						rows = FillWorksheet(templateWorksheet, data, rows, i, ref startPage);
 						i++;
 					}
 				}
@@ -123,6 +120,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 
 		private DocumentRow[] FillWorksheet(
 			TemplateWorksheet templateWorksheet, 
+			XmlElement data,
 			DocumentRow[] rows, 
 			int index,
 			ref int startPage) {
@@ -134,6 +132,8 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 				: _workbook.Worksheets[_workbook.Worksheets.Add()];
 
 			SetWorksheet(templateWorksheet, worksheet, index);
+			// Hides the columns on this document's sheet, so the shared template stays as it was.
+			templateWorksheet.HideColumns(data, worksheet);
 			
 			ArrayList autoFits = new ArrayList();
 			AutoFit lastAutoFit = null;

@@ -114,16 +114,16 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 		/// <summary>
 		/// Evaluated against the whole document root, not against any repeated element. A column
 		/// whose show() path selects nothing is hidden, and a column whose hide() path selects a
-		/// node is hidden.
+		/// node is hidden. The columns are hidden on the document worksheet dst.
 		/// </summary>
-		internal void HideColumns(XmlElement data) {
+		internal void HideColumns(XmlElement data, Worksheet dst) {
 			foreach(ShowColumnFunction showColumnFunction in _ShowColumnFunctions) {
 				if(data.SelectSingleNode(showColumnFunction.XPath) == null)
-					_worksheet.Cells.HideColumn(showColumnFunction.Column);
+					dst.Cells.HideColumn(showColumnFunction.Column);
 			}
 			foreach(HideColumnFunction hideColumnFunction in _HideColumnFunctions) {
 				if(data.SelectSingleNode(hideColumnFunction.XPath) != null)
-					_worksheet.Cells.HideColumn(hideColumnFunction.Column);
+					dst.Cells.HideColumn(hideColumnFunction.Column);
 			}
 		}
 
