@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Linq;
 using System.Xml;
 using System.Xml.XPath;
 using Aspose.Cells;
@@ -41,8 +42,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 					FillWorksheet(templateWorksheet, data, rows, 0, ref startPage);
 				else {
 					int i = 1;
-					// FillWorksheet returns an empty array, so this loop runs only once and rows
-					// past 65536 are not written.
+					// FillWorksheet returns the rows that it did not write.
 					while(rows.Length > 0) {
 						rows = FillWorksheet(templateWorksheet, data, rows, i, ref startPage);
 						i++;
@@ -125,9 +125,9 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 			int index,
 			ref int startPage) {
 
-			// The first template sheet reuses the blank sheet that a new workbook already
-			// contains; every other sheet adds a new one.
-			Worksheet worksheet = templateWorksheet._worksheet.Index == 0
+			// The first template sheet, or its first numbered part, reuses the blank sheet that a
+			// new workbook already contains; every other sheet or part adds a new one.
+			Worksheet worksheet = templateWorksheet._worksheet.Index == 0 && index <= 1
 				? _workbook.Worksheets[0] 
 				: _workbook.Worksheets[_workbook.Worksheets.Add()];
 
@@ -205,7 +205,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 				else
 					rowsHeight = rowsHeight + currentHeight;
 			}	
-			return new DocumentRow[0];
+			return rows.Skip(65536).ToArray();
 		}
 
 		/// <summary>
