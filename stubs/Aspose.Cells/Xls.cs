@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
@@ -95,11 +94,10 @@ namespace Aspose.Cells
 				ISheet sheet = book.CreateSheet(worksheet.Name);
 				Cells cells = worksheet.Cells;
 				sheet.DefaultRowHeightInPoints = (float) cells._standardHeight;
-				foreach(int column in cells._columnWidths.Keys.Union(cells._hiddenColumns)) {
-					sheet.SetColumnHidden(column, cells.GetColumnWidth(column) == 0);
-					if(cells.GetColumnWidth(column) > 0)
-						sheet.SetColumnWidth(column, (int) (cells.GetColumnWidth(column) * 256));
-				}
+				foreach(KeyValuePair<int, double> width in cells._columnWidths)
+					sheet.SetColumnWidth(width.Key, (int) (width.Value * 256));
+				foreach(int column in cells._hiddenColumns)
+					sheet.SetColumnHidden(column, true);
 				foreach(KeyValuePair<int, Column> column in cells.Columns._lines)
 					sheet.SetDefaultColumnStyle(column.Key, WriteStyle(book, styles, column.Value.Style));
 				foreach(KeyValuePair<int, Row> row in cells.Rows._lines)
