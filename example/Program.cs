@@ -1,6 +1,5 @@
 using System;
 using System.Xml;
-using ObleDor.Data.Squeezer.Provider.Excel;
 
 namespace ObleDor.Data.Squeezer.Provider.Excel.Example
 {

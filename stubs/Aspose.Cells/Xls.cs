@@ -36,8 +36,9 @@ namespace Aspose.Cells
 					cells.SetRowHeight(row.RowNum, row.HeightInPoints);
 					foreach(ICell cell in row) {
 						string text = formatter.FormatCellValue(cell, evaluator);
-						cells[cell.RowIndex, cell.ColumnIndex].PutValue(text.Length == 0 ? null : text);
-						cells[cell.RowIndex, cell.ColumnIndex]._style = ReadStyle(book, cell.CellStyle);
+						Cell target = cells[cell.RowIndex, cell.ColumnIndex];
+						target.PutValue(text.Length == 0 ? null : text);
+						target._style = ReadStyle(book, cell.CellStyle);
 					}
 				}
 				for(int column = 0; column <= cells.MaxColumn; column++) {
@@ -235,9 +236,10 @@ namespace Aspose.Cells
 		/// </summary>
 		private static ICellStyle WriteStyle(HSSFWorkbook book, Dictionary<string, ICellStyle> styles, Style style) {
 			ICellStyle cellStyle;
-			if(styles.TryGetValue(style.ToString(), out cellStyle))
+			string key = style.ToString();
+			if(styles.TryGetValue(key, out cellStyle))
 				return cellStyle;
-			styles[style.ToString()] = cellStyle = book.CreateCellStyle();
+			styles[key] = cellStyle = book.CreateCellStyle();
 			cellStyle.FillBackgroundColor = WriteColor(book, style.BackgroundColor);
 			cellStyle.FillForegroundColor = WriteColor(book, style.ForegroundColor);
 			cellStyle.FillPattern = (FillPattern) style.Pattern;
