@@ -114,8 +114,6 @@ namespace Aspose.Cells
 				}
 				foreach(CellArea area in cells.MergedCells)
 					sheet.AddMergedRegion(new CellRangeAddress(area.StartRow, area.EndRow, area.StartColumn, area.EndColumn));
-				if(worksheet.AutoFilter.Range != null)
-					sheet.SetAutoFilter(CellRangeAddress.ValueOf(worksheet.AutoFilter.Range));
 
 				PageSetup setup = worksheet.PageSetup;
 				IPrintSetup print = sheet.PrintSetup;
@@ -143,8 +141,6 @@ namespace Aspose.Cells
 				print.Draft = setup.PrintDraft;
 				print.UsePage = setup.FirstPageNumber > 0;
 				print.PageStart = (short) setup.FirstPageNumber;
-				if(setup.PrintArea != null)
-					book.SetPrintArea(book.GetSheetIndex(sheet), setup.PrintArea);
 				print.Notes = setup.PrintComments != PrintCommentsType.PrintNoComments;
 				print.EndNote = setup.PrintComments == PrintCommentsType.PrintSheetEnd;
 				print.CellError = (DisplayCellErrorType) setup.PrintErrors;
@@ -154,6 +150,11 @@ namespace Aspose.Cells
 					sheet.RepeatingRows = CellRangeAddress.ValueOf(setup.PrintTitleRows);
 				if(setup.PrintTitleColumns != null)
 					sheet.RepeatingColumns = CellRangeAddress.ValueOf(setup.PrintTitleColumns);
+				if(setup.PrintArea != null)
+					book.SetPrintArea(book.GetSheetIndex(sheet), setup.PrintArea);
+				// Set before the print titles, the filter's name would hide their columns from NPOI.
+				if(worksheet.AutoFilter.Range != null)
+					sheet.SetAutoFilter(CellRangeAddress.ValueOf(worksheet.AutoFilter.Range));
 			}
 			book.Write(stream);
 		}
