@@ -33,10 +33,17 @@ namespace Aspose.Cells
 				if(row < 0 || row > 65535 || column < 0 || column > 255)
 					throw new ArgumentOutOfRangeException("row", "Cell [" + row + ", " + column + "] is outside an .xls sheet.");
 				Cell cell;
-				if(!_cells.TryGetValue(row << 8 | column, out cell))
-					_cells[row << 8 | column] = cell = new Cell(row, column);
+				if(!_cells.TryGetValue(Key(row, column), out cell))
+					_cells[Key(row, column)] = cell = new Cell(row, column);
 				return cell;
 			}
+		}
+
+		/// <summary>
+		/// A cell's key in _cells: its row above its column, which is below 256.
+		/// </summary>
+		private static int Key(int row, int column) {
+			return row << 8 | column;
 		}
 
 		/// <summary>
@@ -70,9 +77,9 @@ namespace Aspose.Cells
 		/// </summary>
 		public void InsertColumn(int columnIndex) {
 			foreach(Cell cell in _cells.Values.Where(cell => cell.Column >= columnIndex).OrderByDescending(cell => cell.Column).ToList()) {
-				_cells.Remove(cell.Row << 8 | cell.Column);
+				_cells.Remove(Key(cell.Row, cell.Column));
 				cell.Column++;
-				_cells[cell.Row << 8 | cell.Column] = cell;
+				_cells[Key(cell.Row, cell.Column)] = cell;
 			}
 		}
 

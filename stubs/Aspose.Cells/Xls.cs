@@ -45,8 +45,9 @@ namespace Aspose.Cells
 					cells.SetColumnWidth(column, sheet.GetColumnWidth(column) / 256.0);
 					if(sheet.IsColumnHidden(column))
 						cells.HideColumn(column);
-					if(sheet.GetColumnStyle(column) != null)
-						cells.Columns[column].Style = ReadStyle(book, sheet.GetColumnStyle(column));
+					ICellStyle columnStyle = sheet.GetColumnStyle(column);
+					if(columnStyle != null)
+						cells.Columns[column].Style = ReadStyle(book, columnStyle);
 				}
 				foreach(CellRangeAddress area in sheet.MergedRegions)
 					cells.Merge(area.FirstRow, area.FirstColumn, area.LastRow - area.FirstRow + 1, area.LastColumn - area.FirstColumn + 1);
