@@ -218,13 +218,11 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 
 			foreach(object item in templateElement._children) {
 				if(item is TemplateRange) {
-					TemplateRow[] _rows = ((TemplateRange) item)._rows;
-					ArrayList documentRows = new ArrayList();
-					for(int index = 0; index < _rows.Length; index++) {
-						if(!_rows[index].MustBeHidden(data))
-							documentRows.Add(new DocumentRow(_rows[index], data));
+					TemplateRow[] rows = ((TemplateRange) item)._rows;
+					for(int index = 0; index < rows.Length; index++) {
+						if(!rows[index].MustBeHidden(data))
+							result.Add(new DocumentRow(rows[index], data));
 					}
-					result.AddRange((DocumentRow[]) documentRows.ToArray(typeof(DocumentRow)));
 				}
 				if(item is TemplateElement) {
 					TemplateElement templateChildElement = (TemplateElement) item;
