@@ -49,7 +49,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 				{
 					_worksheets.Add(new TemplateWorksheet(this, ws));
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 				}
 			}
