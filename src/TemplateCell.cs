@@ -56,18 +56,18 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 				int lastPosition = 0;
 				Match m = _expressionRegex.Match(_cell.StringValue);
 				while(m.Success) {
-					int floatBrackets = 0;
+					int bracketBalance = 0;
 					for(int i = 0; i < m.Value.Length; i++) {
 						char c = m.Value[i];
 						if(c == '[')
-							floatBrackets++;
+							bracketBalance++;
 						else if(c == ']')
-							floatBrackets--;
+							bracketBalance--;
 					}
 
 					// Unbalanced spans such as "[a]]" are skipped and stay part of the literal
 					// text.
-					if(floatBrackets != 0) { 
+					if(bracketBalance != 0) { 
 						m = m.NextMatch();
 						continue;
 					}
