@@ -152,8 +152,8 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 		}
 
 		/// <summary>
-		/// The row functions collected here are not read by the code shown; TemplateRow parses its
-		/// own show() and hide() expressions.
+		/// The row functions collected here are not read anywhere; TemplateRow parses its own
+		/// show() and hide() expressions.
 		/// </summary>
 		private void SetRowFunctions() {
 			for(int checkRow = _worksheet.Cells.MinRow; checkRow <= _worksheet.Cells.MaxRow; checkRow++) {
