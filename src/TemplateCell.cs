@@ -17,10 +17,10 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 		internal TemplateText[] _texts;
 
 		/// <summary>
-		/// The pattern is greedy, so "[a] x [b]" matches as a single span; only spans with balanced
-		/// brackets are accepted.
+		/// Matches a span whose brackets balance, so "[a] x [b]" gives two spans and
+		/// "[item[1]/name]" one.
 		/// </summary>
-		static Regex _expressionRegex = new Regex(@"\[.*\]", RegexOptions.Compiled);
+		static Regex _expressionRegex = new Regex(@"\[(?>[^\[\]]+|\[(?<open>)|\](?<-open>))*(?(open)(?!))\]", RegexOptions.Compiled);
 
 		/// <summary>
 		/// Merges over the template's span and then applies the template cell style, after the text
@@ -65,8 +65,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 							bracketBalance--;
 					}
 
-					// Unbalanced spans such as "[a]]" are skipped and stay part of the literal
-					// text.
+					// Unbalanced spans are skipped and stay part of the literal text.
 					if(bracketBalance != 0) { 
 						m = m.NextMatch();
 						continue;

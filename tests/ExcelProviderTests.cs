@@ -87,7 +87,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel.Tests
 				new[] { "- [.]", null, null, null },
 				new[] { null, null, null, "</part>" },
 				new[] { null, null, null, "</item>" },
-				new[] { "Total: [sum(item/price)] EUR", null, null, null },
+				new[] { "Total: [sum(item/price)] EUR for [count(item[price])] items", null, null, null },
 				new[] { null, null, null, "</order>" });
 			Cells cells = template.Worksheets[0].Cells;
 			cells.Merge(1, 0, 1, 2);
@@ -101,7 +101,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel.Tests
 
 			Workbook document = Transform(template, "<order id='7'><item><name>A</name><price>2</price><part>p1</part><part>p2</part></item><item><name>B</name><price>3</price></item></order>");
 			Worksheet sheet = document.Worksheets[0];
-			Assert.Equal(new[] { "Order 7", "A", "- p1", "- p2", "B", "Total: 5 EUR" }, Column(sheet, 0));
+			Assert.Equal(new[] { "Order 7", "A", "- p1", "- p2", "B", "Total: 5 EUR for 2 items" }, Column(sheet, 0));
 			Assert.Equal(new[] { "2 EUR", "3 EUR" }, new[] { sheet.Cells[1, 1].StringValue, sheet.Cells[4, 1].StringValue });
 			Assert.True(sheet.Cells[4, 0].GetStyle().Font.IsBold);
 			Assert.False(sheet.Cells[2, 0].GetStyle().Font.IsBold);
