@@ -192,6 +192,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 							(rows[j - 1]._templateRow._tableStyle == ExcelTableStyle.Footer && rows[j]._templateRow._tableStyle != ExcelTableStyle.Footer) ||
 							(rows[j - 1]._templateRow._tableStyle != ExcelTableStyle.Header && rows[j]._templateRow._tableStyle == ExcelTableStyle.Header)) {
 							startPage = startPage + 1;
+							startRow = j;
 							currentHeight = 0;
 							// The new page starts with the rows from the break up to the current
 							// row, so the running height restarts from their sum.
