@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Xml.XPath;
 using Aspose.Cells;
 
@@ -137,7 +138,7 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 							_heightStyle = ExcelHeightStyle.Fixed;
 							// Any height value other than "auto" must parse as a number; if it
 							// does not, construction of the row throws.
-							_height = double.Parse(option[1].Trim());
+							_height = double.Parse(option[1].Trim(), CultureInfo.InvariantCulture);
 							break;
 					}
 				}
