@@ -56,20 +56,6 @@ namespace ObleDor.Data.Squeezer.Provider.Excel
 				int lastPosition = 0;
 				Match m = _expressionRegex.Match(_cell.StringValue);
 				while(m.Success) {
-					int bracketBalance = 0;
-					for(int i = 0; i < m.Value.Length; i++) {
-						char c = m.Value[i];
-						if(c == '[')
-							bracketBalance++;
-						else if(c == ']')
-							bracketBalance--;
-					}
-
-					// Unbalanced spans are skipped and stay part of the literal text.
-					if(bracketBalance != 0) { 
-						m = m.NextMatch();
-						continue;
-					}
 					if(m.Index > lastPosition)
 						texts.Add(new TemplateText(this, lastPosition, m.Index - lastPosition));
 					texts.Add(new TemplateText(this, m.Value.Substring(1, m.Value.Length - 2)));
